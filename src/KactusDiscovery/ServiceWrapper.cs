@@ -1,0 +1,29 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Builds the session channel to the application server: valueA is its host, valueB its TCP
+    /// port, and the service is published under the contract's name.
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        #region Propiedades
+
+        public T Channel { get; private set; }
+
+        #endregion
+
+        #region Constructor - Destructor
+
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+
+            Channel = factory.CreateChannel();
+        }
+
+        #endregion
+    }
+}
