@@ -75,7 +75,7 @@ namespace AppServer
         /// <summary>
         /// Prints the call, then checks the session's idle time, its login and the provider named.
         /// </summary>
-        private void Recibir(string llamada, string proveedor = null)
+        private Configuracion Recibir(string llamada, string proveedor = null)
         {
             Configuracion conf = OperationContext.Current.Host.Description.Behaviors.Find<Configuracion>();
             Console.WriteLine(OperationContext.Current.SessionId + " " + llamada + " " + proveedor);
@@ -90,6 +90,7 @@ namespace AppServer
                 throw new FaultException("Se requiere iniciar sesión (ProgramLogin)");
             if (proveedor != null && !conf.Proveedores.Contains(proveedor))
                 throw new FaultException("Proveedor desconocido: " + proveedor);
+            return conf;
         }
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
@@ -109,8 +110,7 @@ namespace AppServer
 
         public object AS_GetProviderNames()
         {
-            Recibir("AS_GetProviderNames");
-            return string.Join(";", OperationContext.Current.Host.Description.Behaviors.Find<Configuracion>().Proveedores);
+            return string.Join(";", Recibir("AS_GetProviderNames").Proveedores);
         }
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
