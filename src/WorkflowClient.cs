@@ -74,13 +74,15 @@ namespace Kactus.WorkflowBridge
 
         /// <summary>
         /// The values are stored before the channel is built, so a later reconnect can rebuild it
-        /// the same way. Each call replaces the current channel.
+        /// the same way. Each call aborts and replaces the current channel.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             this.g_valueA = valueA;
             this.g_valueB = valueB;
 
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = (new ServiceWrapper<Kactus.WorkflowBridge.ServiceReference.IKWfNtdocWCF>(valueA, valueB)).Channel;
         }
 
