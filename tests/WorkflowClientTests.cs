@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
@@ -11,6 +13,7 @@ using Xunit;
 public class WorkflowClientTests : IDisposable
 {
     ServiceHost host;
+    int puerto;
     WorkflowClient kwf = new WorkflowClient();
     object salida;
     string error;
@@ -20,7 +23,7 @@ public class WorkflowClientTests : IDisposable
     {
         TcpListener libre = new TcpListener(IPAddress.Loopback, 0);
         libre.Start();
-        int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
+        puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
         libre.Stop();
         host = AppServer.Program.Iniciar(puerto, segundosInactividad, new[] { "Empleados" });
         kwf.Set_Appserver("localhost", puerto.ToString());
@@ -46,6 +49,11 @@ public class WorkflowClientTests : IDisposable
 
         Assert.NotEqual(0, kwf.ProgramLogin(new object[] { "ana", "" }, out salida, out error));
         Assert.Equal("Falta la contraseña", error);
+
+        // A second Set_Appserver leaves open only the connection of the channel it builds.
+        kwf.Set_Appserver("localhost", puerto.ToString());
+        Assert.Equal(1, IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections()
+            .Count(c => c.RemoteEndPoint.Port == puerto && c.State == TcpState.Established));
     }
 
     [Fact]

@@ -32,6 +32,8 @@ namespace AppServer
             host.AddServiceEndpoint(typeof(IKWfNtdocWCF), new NetTcpBinding(SecurityMode.None),
                 "net.tcp://localhost:" + puerto + "/IKWfNtdocWCF");
             host.Description.Behaviors.Add(new Configuracion { Inactividad = TimeSpan.FromSeconds(segundosInactividad), Proveedores = proveedores });
+            // One session at a time: Mono's net.tcp listener loses a connection accepted while another is closing.
+            host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = 1 });
             host.Open();
             return host;
         }
