@@ -37,8 +37,8 @@ namespace Kactus.WorkflowBridge
         private object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
         /// <summary>
         /// This text is appended to the exception type name when a call times out, so the caller
@@ -66,7 +66,7 @@ namespace Kactus.WorkflowBridge
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_servidor, g_puerto);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0)
                 throw new COMException(g_Txterror);
@@ -76,14 +76,14 @@ namespace Kactus.WorkflowBridge
         /// The values are stored before the channel is built, so a later reconnect can rebuild it
         /// the same way. Each call aborts and replaces the current channel.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_servidor = servidor;
+            this.g_puerto = puerto;
 
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = (new ServiceWrapper<Kactus.WorkflowBridge.ServiceReference.IKWfNtdocWCF>(valueA, valueB)).Channel;
+            com = new ServiceWrapper<IKWfNtdocWCF>(servidor, puerto).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

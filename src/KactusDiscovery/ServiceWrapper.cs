@@ -3,7 +3,7 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Builds the session channel to the application server: valueA is its host, valueB its TCP
+    /// Builds the session channel to the application server: servidor is its host, puerto its TCP
     /// port, and the service is published under the contract's name.
     /// </summary>
     public class ServiceWrapper<T>
@@ -16,10 +16,10 @@ namespace KactusDiscovery
 
         #region Constructor - Destructor
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/" + typeof(T).Name));
 
             Channel = factory.CreateChannel();
         }
