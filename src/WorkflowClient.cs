@@ -354,10 +354,9 @@ namespace Kactus.WorkflowBridge
                 // The input is stored before the cast, so even an input that fails to cast becomes
                 // the data InicializaServer replays.
                 g_data_in = p_data_in;
-                object[] strIn = (object[])p_data_in;
                 object[] Data_Out;
 
-                int iData = com.ProgramLogin(strIn, out Data_Out, out p_txtError);
+                int iData = com.ProgramLogin((object[])p_data_in, out Data_Out, out p_txtError);
 
                 p_data_out = Data_Out;
 
@@ -369,14 +368,7 @@ namespace Kactus.WorkflowBridge
             }
             catch (CommunicationException ex)
             {
-                if (((IClientChannel)com).State == CommunicationState.Opened)
-                {
-                    throw new COMException(ex.Message);
-                }
-                else
-                {
-                    throw new COMException(ex.Message);
-                }
+                throw new COMException(ex.Message);
             }
             catch (TimeoutException ex)
             {
