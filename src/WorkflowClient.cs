@@ -494,15 +494,15 @@ namespace Kactus.WorkflowBridge
 
         public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT)
         {
-            object[] in1;
-            object[] out2;
+            object[] programas;
+            object[] paths;
             try
             {
                 // The cast is inside the try, so a wrong argument type surfaces as a COMException
                 // through the general handler.
-                in1 = (object[])pArrPrograma;
-                com.BuscarPathProgramaArreglo(in1, pStParams, pStTipUsua, pStCodUsua, out out2);
-                pDataOUT = out2;
+                programas = (object[])pArrPrograma;
+                com.BuscarPathProgramaArreglo(programas, pStParams, pStTipUsua, pStCodUsua, out paths);
+                pDataOUT = paths;
             }
             catch (FaultException ex)
             {
@@ -512,10 +512,10 @@ namespace Kactus.WorkflowBridge
             {
                 InicializaServer();
 
-                // The cast is repeated here because in1 is not definitely assigned on this path.
-                in1 = (object[])pArrPrograma;
-                com.BuscarPathProgramaArreglo(in1, pStParams, pStTipUsua, pStCodUsua, out out2);
-                pDataOUT = out2;
+                // The cast is repeated here because programas is not definitely assigned on this path.
+                programas = (object[])pArrPrograma;
+                com.BuscarPathProgramaArreglo(programas, pStParams, pStTipUsua, pStCodUsua, out paths);
+                pDataOUT = paths;
             }
             catch (System.TimeoutException ex)
             {
@@ -573,12 +573,12 @@ namespace Kactus.WorkflowBridge
 
         public void AsignaEmpresa(object pDataIN)
         {
-            object[] pArrGenRMT;
+            object[] pArrEmpresa;
 
             try
             {
-                pArrGenRMT = (object[])pDataIN;
-                com.AsignaEmpresa(pArrGenRMT);
+                pArrEmpresa = (object[])pDataIN;
+                com.AsignaEmpresa(pArrEmpresa);
             }
             catch (FaultException ex)
             {
@@ -588,8 +588,8 @@ namespace Kactus.WorkflowBridge
             {
                 InicializaServer();
 
-                pArrGenRMT = (object[])pDataIN;
-                com.AsignaEmpresa(pArrGenRMT);
+                pArrEmpresa = (object[])pDataIN;
+                com.AsignaEmpresa(pArrEmpresa);
             }
             catch (System.TimeoutException ex)
             {
